@@ -66,7 +66,8 @@ namespace FortnitePirateToken
             CustomOneIn = Config.Bind("Spawning", "CustomOneIn", "0",
                 "Your own odds: each valuable has a 1 in this many chance of becoming a Pirate Shop Token (for example 5000). Only used when Chance is set to Custom. 1 means every valuable.");
 
-            // The GUID is the Harmony id, so UnpatchSelf in OnDestroy removes only these patches.
+            // The GUID is the Harmony id, so UnpatchAll with that id in OnDestroy removes only these
+            // patches.
             Harmony ??= new Harmony(Info.Metadata.GUID);
             Harmony.PatchAll();
 
@@ -90,7 +91,7 @@ namespace FortnitePirateToken
 
         private void OnDestroy()
         {
-            Harmony?.UnpatchSelf();
+            Harmony?.UnpatchAll(Harmony.Id);
         }
     }
 
