@@ -41,7 +41,7 @@ if (tokens.Count > 0)
         if (overlay.alpha < 1f && overlay.alpha > 0f && !fading)
         {
             fading = true;
-            Console.WriteLine($"{at:0.00} s: overlay fading, alpha {overlay.alpha:0.##}");
+            Console.WriteLine($"{at:0.00} s: overlay fading, alpha {overlay.alpha:0.00}");
         }
         if (overlay.alpha == 0f)
         {

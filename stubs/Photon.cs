@@ -3,7 +3,6 @@
 // crosses a network; the host sets whether this machine is in a room and is the master client.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -25,7 +24,9 @@ namespace Photon.Pun
         public int ViewID { get; set; }
 
         /// <summary>Every call sent through this view, whoever it was for.</summary>
-        public readonly List<(string method, RpcTarget target, object[] parameters)> sent = new List<(string, RpcTarget, object[])>();
+        public List<(string method, RpcTarget target, object[] parameters)> sent = new List<(string, RpcTarget, object[])>();
+
+        internal override void OnCloned() => sent = new List<(string, RpcTarget, object[])>();
 
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {

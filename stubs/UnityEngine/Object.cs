@@ -34,8 +34,7 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
-        public override bool Equals(object other) => other is Object o ? this == o : other is null && this == null;
+        public override bool Equals(object other) => other is Object o && this == o;
         public override int GetHashCode() => base.GetHashCode();
 
         /// <summary>Clones a GameObject with its children and components under <paramref name="parent" />.</summary>
@@ -99,7 +98,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         /// <summary>An asset (a prefab in Resources, and what is under it) lies in no scene.</summary>
@@ -227,7 +225,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-        public int childCount => _children.Count;
         public Transform root => _parent == null ? this : _parent.root;
 
         public Transform parent
@@ -355,8 +352,6 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets every resource, as a fresh start of the game.</summary>
         public static void Reset()
         {
-            foreach (var go in Object.Live.OfType<GameObject>().Where(g => g.transform.parent == null).ToList())
-                Object.DestroyImmediate(go);
             foreach (var obj in Object.Live.ToList()) Object.DestroyImmediate(obj);
             Resources.Assets.Clear();
             Coroutine.Running.Clear();
