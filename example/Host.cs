@@ -19,11 +19,11 @@ public sealed class Host
     public readonly ExtractionPoint Extraction = Manager<ExtractionPoint>();
 
     /// <summary>The game's content: the tiny diamond, the two live presets and three big valuables.</summary>
-    public Host(bool withDiamond = true)
+    public Host()
     {
         ScriptableObject.CreateInstance<PhysAttribute>().name = "PhysAttribute Medium";
         ScriptableObject.CreateInstance<PhysAudio>().name = "PhysAudio - Gem Burger";
-        if (withDiamond) Diamond = Vanilla(DiamondPath, ValuableVolume.Type.Tiny);
+        Diamond = Vanilla(DiamondPath, ValuableVolume.Type.Tiny);
         BigValuables = new[] { "Valuable Piano", "Valuable Vase Big", "Valuable Egg" }
             .Select(name => Vanilla("Valuables/04 Big/" + name, ValuableVolume.Type.Big)).ToList();
     }
