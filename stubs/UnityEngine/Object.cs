@@ -123,9 +123,7 @@ namespace UnityEngine
                 if (transform != null)
                 {
                     t.TakeOver(transform);
-                    components.Remove(transform);
-                    transform.destroyed = true;
-                    Live.Remove(transform);
+                    DestroyImmediate(transform);
                 }
                 transform = t;
             }
