@@ -38,7 +38,7 @@ if (tokens.Count > 0)
             shownAt = image.anchorMin;
             Console.WriteLine($"{at:0.00} s: overlay alpha {overlay.alpha:0.##}, frame shown at {image.anchorMin}-{image.anchorMax}, sound playing: {sound.isPlaying}");
         }
-        if (overlay.alpha < 1f && overlay.alpha > 0f && !fading)
+        if (overlay.alpha <= 0.5f && overlay.alpha > 0f && !fading)
         {
             fading = true;
             Console.WriteLine($"{at:0.00} s: overlay fading, alpha {overlay.alpha:0.00}");
