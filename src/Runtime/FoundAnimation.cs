@@ -85,9 +85,9 @@ namespace FortnitePirateToken.Runtime
             var rect = holder.AddComponent<RectTransform>();
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
-            // FitInParent keeps the picture at 16:9 inside the screen, letterboxed where the
-            // ratios differ.
-            rect.pivot = new Vector2(0.5f, 1f);
+            // FitInParent keeps the picture at 16:9 inside the screen, centred and letterboxed
+            // where the ratios differ.
+            rect.pivot = new Vector2(0.5f, 0.5f);
             rect.anchoredPosition = Vector2.zero;
             var fitter = holder.AddComponent<AspectRatioFitter>();
             fitter.aspectMode = AspectRatioFitter.AspectMode.FitInParent;
