@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -8,7 +7,6 @@ using BepInEx.Logging;
 using HarmonyLib;
 using REPOLib.Modules;
 using UnityEngine;
-using Random = System.Random;
 using GameRandom = UnityEngine.Random;
 using FortnitePirateToken.Runtime;
 

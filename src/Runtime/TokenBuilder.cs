@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Photon.Pun;
 using REPOLib.Modules;
 using UnityEngine;
 using UnityEngine.Rendering;
