@@ -147,12 +147,10 @@ namespace FortnitePirateToken.Runtime
             var meshes = ObjLoader.Load(EmbeddedAssets.ReadText("token/token.obj"), false);
             var model = new GameObject(Folder).transform;
             model.SetParent(objectNode, false);
-            // The lift set below is -ModelBottomY * Scale = 0.0305 * 4.5 = 0.13725; change it
-            // whenever either constant changes.
             model.localScale = Vector3.one * Scale;
 
             // Lift the model so its bottom sits at the object's origin.
-            model.localPosition = new Vector3(0f, 0.13725f, 0f);
+            model.localPosition = new Vector3(0f, -ModelBottomY * Scale, 0f);
 
             // Indexes the parts directly, so a missing gem or gem_rim throws here, before the
             // loop's message that lists the parts.
