@@ -33,9 +33,9 @@ namespace FortnitePirateToken.Runtime
                 var tokens = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
                 switch (tokens[0])
                 {
-                    case "v": positions.Add(new Vector3(F(tokens[1]), F(tokens[2]), F(tokens[3]))); break;
-                    case "vt": uvs.Add(new Vector2(F(tokens[1]), F(tokens[2]))); break;
-                    case "vn": normals.Add(new Vector3(F(tokens[1]), F(tokens[2]), F(tokens[3]))); break;
+                    case "v": positions.Add(new Vector3(ParseFloat(tokens[1]), ParseFloat(tokens[2]), ParseFloat(tokens[3]))); break;
+                    case "vt": uvs.Add(new Vector2(ParseFloat(tokens[1]), ParseFloat(tokens[2]))); break;
+                    case "vn": normals.Add(new Vector3(ParseFloat(tokens[1]), ParseFloat(tokens[2]), ParseFloat(tokens[3]))); break;
                     case "o":
                     case "g":
                         // A repeated name appends to the existing group. A bare "o" or "g" goes to
@@ -65,7 +65,7 @@ namespace FortnitePirateToken.Runtime
         /// <summary>
         /// InvariantCulture keeps '.' as the decimal separator whatever the machine locale.
         /// </summary>
-        private static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        private static float ParseFloat(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         private static void AddFace(Group group, string[] parts, List<Vector3> positions, List<Vector2> uvs, List<Vector3> normals)
         {

@@ -9,7 +9,7 @@ namespace FortnitePirateToken.Runtime
     /// </summary>
     internal static class PresetLibrary
     {
-        public static T Find<T>(string embeddedFolder, string name) where T : Object
+        public static T Find<T>(string resourcesFolder, string name) where T : Object
         {
             // Null when neither search finds the name. With duplicate names, the first match is
             // returned.
@@ -17,7 +17,7 @@ namespace FortnitePirateToken.Runtime
             if (live != null)
                 return live;
 
-            return Resources.LoadAll<T>(embeddedFolder).FirstOrDefault(p => p.name == name);
+            return Resources.LoadAll<T>(resourcesFolder).FirstOrDefault(p => p.name == name);
         }
     }
 }

@@ -118,10 +118,10 @@ namespace FortnitePirateToken.Runtime
 
             // Keep the template's physics material, then replace all of its children with our own
             // model and colliders.
-            var diamond = template.GetComponentInChildren<Collider>(true);
+            var templateCollider = template.GetComponentInChildren<Collider>(true);
             // Read from the template, not the clone, so it still exists after the clone's children
             // are destroyed below. Null if the template has no collider.
-            var physicsMaterial = GetPhysicsMaterial(diamond);
+            var physicsMaterial = GetPhysicsMaterial(templateCollider);
             // ToList takes a snapshot because the loop changes the child list. DestroyImmediate is
             // used because Destroy waits until the end of the frame, and the old children would
             // still be on the prefab when it is registered.
