@@ -44,7 +44,7 @@ namespace FortnitePirateToken
         private static int ParseCustom(string text)
         {
             // Every non-digit is dropped: "5,000" reads as 5000, "abc" and "" read as 0.
-            string digits = new(((text ?? "").Where(char.IsDigit)).ToArray());
+            string digits = new((text ?? "").Where(char.IsDigit).ToArray());
             // More than nine digits could overflow int.Parse, so those clamp to int.MaxValue. Nine
             // digits (at most 999999999) always fit in an int.
             if (digits.Length is 0 or > 9) return digits.Length > 9 ? int.MaxValue : 0;

@@ -153,7 +153,6 @@ namespace FortnitePirateToken.Runtime
             _audio.clip = _clip;
             _audio.Play();
 
-            var frames = _frames;
             int shown = -1;
             float start = Time.unscaledTime;
             _group.alpha = 1f;
@@ -168,12 +167,12 @@ namespace FortnitePirateToken.Runtime
                 int target = -1;
                 // Frame i becomes due at Index / 30 seconds, so index 45 appears at 1.5 s. Because
                 // of the sort, the scan ends at the first frame not yet due.
-                for (int i = 0; i < frames.Count && frames[i].Index / FrameRate <= elapsed; i++) target = i;
+                for (int i = 0; i < _frames.Count && _frames[i].Index / FrameRate <= elapsed; i++) target = i;
                 // The texture is decoded again only when a different frame becomes current.
                 if (target >= 0 && target != shown)
                 {
                     shown = target;
-                    Frame frame = frames[target];
+                    Frame frame = _frames[target];
                     ImageConversion.LoadImage(_texture, EmbeddedAssets.ReadBytes(frame.Path));
                     _imageRect.anchorMin = frame.AnchorMin;
                     _imageRect.anchorMax = frame.AnchorMax;

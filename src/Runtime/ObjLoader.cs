@@ -20,7 +20,7 @@ namespace FortnitePirateToken.Runtime
             var normals = new List<Vector3>();
 
             var groups = new Dictionary<string, Group>();
-            var active = (Group)null;
+            Group active = null;
 
             // Splitting on '\n' leaves '\r' on CRLF files, and Trim removes it.
             foreach (var raw in text.Split('\n'))
@@ -126,8 +126,7 @@ namespace FortnitePirateToken.Runtime
                 if (t >= 0)
                 {
                     _hasUv = true;
-                    var u = uvs[t];
-                    _uvs.Add(u);
+                    _uvs.Add(uvs[t]);
                 }
                 else _uvs.Add(Vector2.zero);
 
